@@ -19,6 +19,7 @@ namespace KGnCordeBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKGnCordeWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKGnCordeWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKGnCordeWCF/AS_GetParams", ReplyAction="http://kactus/IKGnCordeWCF/AS_GetParamsResponse")]
