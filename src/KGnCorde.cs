@@ -731,7 +731,7 @@ namespace KGnCordeBD
 
         /// <summary>
         /// A faulted WCF channel must be aborted, because calling Close on it throws. Channels in
-        /// any other state are closed normally.
+        /// any other state are closed normally, and aborted when the server has gone away.
         /// </summary>
         public void Dispose()
         {
@@ -740,7 +740,16 @@ namespace KGnCordeBD
                 if (((System.ServiceModel.IClientChannel)(com)).State == System.ServiceModel.CommunicationState.Faulted)
                     ((System.ServiceModel.IClientChannel)(com)).Abort();
                 else
-                    ((System.ServiceModel.IClientChannel)(com)).Close();
+                {
+                    try
+                    {
+                        ((System.ServiceModel.IClientChannel)(com)).Close();
+                    }
+                    catch (CommunicationException)
+                    {
+                        ((System.ServiceModel.IClientChannel)(com)).Abort();
+                    }
+                }
             }
         }
     }
