@@ -66,6 +66,8 @@ namespace KGnCordeBD.Tests
             standIn.Start();
             object parameters = "", owner = null;
             Assert.Empty((object[])corde.AS_GetRecords("SALIDAS", -1, out _, 0, "", ref parameters, ref owner));
+            corde.Generic(new object[0], out object session);
+            Assert.Equal("admin", ((object[])session)[0]);
 
             using var executes = standIn.Connect();
             standIn.Stop();
