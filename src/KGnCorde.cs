@@ -360,10 +360,7 @@ namespace KGnCordeBD
             }
             catch (TimeoutException ex)
             {
-                // The output is set to the boxed integer 0 here, not to an array.
-                p_data_out = 0;
-                p_txtError = ex.Message;
-                return 0;
+                throw new COMException(ex.Message);
             }
             catch (Exception ex)
             {

@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using Xunit;
 using static KGnCordeBD.Tests.JobTests;
@@ -25,6 +27,19 @@ namespace KGnCordeBD.Tests
             using var nowhere = new KGnCorde();
             nowhere.Set_Appserver("localhost", "1");
             Assert.Throws<COMException>(() => nowhere.ProgramLogin(new object[] { "admin", "admin" }, out _, out _));
+
+            // A server that takes the connection and never answers: the login times out (after a minute).
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            try
+            {
+                nowhere.Set_Appserver("localhost", ((IPEndPoint)silent.LocalEndpoint).Port.ToString());
+                Assert.Throws<COMException>(() => nowhere.ProgramLogin(new object[] { "admin", "admin" }, out _, out _));
+            }
+            finally
+            {
+                silent.Stop();
+            }
         }
 
         [Fact]
