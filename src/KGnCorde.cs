@@ -72,8 +72,9 @@ namespace KGnCordeBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // The previous channel is replaced without being closed. Only the channel held at
-            // Dispose time is closed or aborted.
+            // The previous channel is closed, or aborted, as in Dispose before it is replaced, so
+            // a reconnect leaves no connection open behind it.
+            Dispose();
             this.com = new KactusDiscovery.ServiceWrapper<KGnCordeBD.ServiceReference.IKGnCordeWCF>(valueA, valueB).Channel;
         }
 
