@@ -9,7 +9,7 @@ namespace KGnCordeBD
 
     public interface IKGnCorde
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -38,8 +38,8 @@ namespace KGnCordeBD
         {
 
         }
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// The channel comes from the service wrapper in Set_Appserver. It stays null until
@@ -60,7 +60,7 @@ namespace KGnCordeBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A return value of 0 means the login succeeded. Any other value is treated as
             // failure.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0){
@@ -68,14 +68,14 @@ namespace KGnCordeBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The previous channel is closed, or aborted, as in Dispose before it is replaced, so
             // a reconnect leaves no connection open behind it.
             Dispose();
-            this.com = new KactusDiscovery.ServiceWrapper<KGnCordeBD.ServiceReference.IKGnCordeWCF>(valueA, valueB).Channel;
+            this.com = new KactusDiscovery.ServiceWrapper<KGnCordeBD.ServiceReference.IKGnCordeWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
