@@ -233,7 +233,7 @@ namespace KGnCordeBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_GetProviderNames(); ;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException Err)
             {
@@ -338,9 +338,8 @@ namespace KGnCordeBD
 
                 // The cast sits inside the try block, so a value that is not object[] is reported
                 // through the generic handler as a COMException.
-                object[] tmpObjectIN = (object[])p_data_in;
                 object[] tmpObjectOUT;
-                int result = com.ProgramLogin(tmpObjectIN, out tmpObjectOUT, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out tmpObjectOUT, out p_txtError);
 
                 p_data_out = tmpObjectOUT;
 
@@ -521,11 +520,9 @@ namespace KGnCordeBD
 
             {
 
-                object[] tmpObjectIN = (object[])pArrPrograma;
-
                 object[] tmpObjectOUT;
 
-                com.BuscarPathProgramaArreglo(tmpObjectIN, pStParams, pStTipUsua, pStCodUsua, out tmpObjectOUT);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out tmpObjectOUT);
 
 
 
@@ -577,13 +574,7 @@ namespace KGnCordeBD
 
             {
 
-                object[] tmpObjectIN = (object[])pDataIN;
-
-                int result = com.GenerarRMT(tmpObjectIN);
-
-
-
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
 
             }
 
@@ -629,9 +620,7 @@ namespace KGnCordeBD
 
             {
 
-                object[] tmpObjectIN = (object[])pDataIN;
-
-                com.AsignaEmpresa(tmpObjectIN);
+                com.AsignaEmpresa((object[])pDataIN);
 
             }
 
@@ -677,11 +666,9 @@ namespace KGnCordeBD
 
             {
 
-                object[] tmpObjectIN = (object[])pDataIN;
-
                 object[] tmpObjectOUT;
 
-                int result = com.EjecutarSQL(tmpObjectIN, out tmpObjectOUT, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out tmpObjectOUT, out pStError);
 
 
 
