@@ -306,9 +306,9 @@ namespace KGnCordeBD
                 throw new COMException(ex.Message);
             }
 
-            catch (CommunicationException px)
+            catch (CommunicationException ex)
             {
-                throw new COMException(px.Message);
+                throw new COMException(ex.Message);
             }
             catch (TimeoutException Err)
             {
