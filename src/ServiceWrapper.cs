@@ -3,8 +3,8 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel of contract T to the application server at host, on
-    /// port, over net.tcp, since the contract requires a session.
+    /// Opens a channel of contract T to the application server at host and port, over net.tcp,
+    /// since the contract requires a session.
     /// </summary>
     public class ServiceWrapper<T>
     {
